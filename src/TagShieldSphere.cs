@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Marker for the shield object; its active state drives IsProtected.
+/// </summary>
+public class TagShieldSphere : StartTag
+{
+    
+}
