@@ -83,8 +83,14 @@ public class PowerUpPlayerLogic : MonoBehaviour
   
     void Update()
     {        
-        // While frozen, the rest of Update is skipped, so shots and ball carrying pause until the
-        // freeze ends.
+        // A frozen player drops the held ball. While frozen, the rest of Update is skipped, so
+        // shots pause until the freeze ends.
+        if (IsFrozen && GravBall != null)
+        {
+            GravBall = null;
+            DisposeGun();
+        }
+
         if (FreezeTime > 0)
         {
             FreezeTime -= Time.deltaTime;
@@ -114,12 +120,6 @@ public class PowerUpPlayerLogic : MonoBehaviour
                 ShotAction = null;
                 action();
             }
-        }
-        
-        if (IsFrozen && GravBall != null)
-        {
-            GravBall = null;
-            DisposeGun();
         }
 
         if (GravBall != null)

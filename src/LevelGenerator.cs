@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class LevelGenerator : MonoBehaviour
+{
+    public float Radius;
+}
