@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 
 /// <summary>
@@ -8,14 +9,6 @@ public class Balls : List<Ball>
 {
     public Ball FindClosest(Vector3 position)
     {
-        Ball closest = null;
-        foreach (Ball ball in this)
-        {
-            if (closest == null || Vector3.Distance(ball.transform.position, position) < Vector3.Distance(closest.transform.position, position))
-            {
-                closest = ball;
-            }
-        }
-        return closest;
+        return this.OrderBy(ball => Vector3.Distance(ball.transform.position, position)).FirstOrDefault();
     }
 }

@@ -146,7 +146,7 @@ namespace UnityEngine
         }
 
         public static T FindObjectOfType<T>() where T : Object =>
-            Engine.Objects.Where(o => o.activeInHierarchy).SelectMany(o => o.Components).OfType<T>().FirstOrDefault();
+            Engine.Live().SelectMany(o => o.Components).OfType<T>().FirstOrDefault();
 
         internal Object Copy() => (Object)MemberwiseClone();
     }
@@ -156,7 +156,7 @@ namespace UnityEngine
         internal List<Component> Components = new List<Component>();
         bool active = true;
 
-        public GameObject(string name = "GameObject")
+        public GameObject(string name)
         {
             this.name = name;
             Components.Add(new Transform { gameObject = this });
@@ -355,7 +355,7 @@ namespace UnityEngine
                 Vector3 toCentre = collider.transform.position - ray.origin;
                 float along = N.Vector3.Dot(toCentre, ray.direction);
                 float reach = radius + collider.radius;
-                float offSquared = toCentre.magnitude * toCentre.magnitude - along * along;
+                float offSquared = N.Vector3.Dot(toCentre, toCentre) - along * along;
                 if (along >= 0 && offSquared <= reach * reach)
                 {
                     hits.Add(new RaycastHit { collider = collider, distance = along - MathF.Sqrt(reach * reach - offSquared) });
