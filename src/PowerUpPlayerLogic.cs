@@ -144,7 +144,10 @@ public class PowerUpPlayerLogic : MonoBehaviour
 
             // The bar is 1 at the grab point and 0 at the radius. For example, 2 units away gives
             // 1 - 2/5 = 0.6. Past 5 units the ball is released.
-            Player.GameManager.GUIManager.PowerUpGravityGun.SetProcess(1 - Vector3.Distance(this.transform.position, GravGunCirclePos) / GravGunCircleRadius);   
+            if (Player.InputByMe)
+            {
+                Player.GameManager.GUIManager.PowerUpGravityGun.SetProcess(1 - Vector3.Distance(this.transform.position, GravGunCirclePos) / GravGunCircleRadius);
+            }
             if (Vector3.Distance(this.transform.position, GravGunCirclePos) > GravGunCircleRadius)
             {
                 GravBall = null;
@@ -200,7 +203,10 @@ public class PowerUpPlayerLogic : MonoBehaviour
 
                     GravGunCircle.transform.localPosition = Vector3.up * 0.05f;
                 }
-                PlayAudio(Sounds.GravGunHold, true);        
+                if (!HasGun)
+                {
+                    PlayAudio(Sounds.GravGunHold, true);
+                }
                 ActivateGun(GravityGun.gameObject, Player.GameManager.GUIManager.PowerUpGravityGun, () => ShootGravity());
                 break;
             case PowerUp.Type.FROST_GUN:
@@ -230,7 +236,10 @@ public class PowerUpPlayerLogic : MonoBehaviour
             yield return new WaitForEndOfFrame();
             SpeedUpTimer -= Time.deltaTime;
             // Remaining time as a fraction: 2.5 s left of 5 gives 0.5.
-            Player.GameManager.GUIManager.PowerUpRun.SetProcess(SpeedUpTimer / SpeedUpDuration);
+            if (Player.InputByMe)
+            {
+                Player.GameManager.GUIManager.PowerUpRun.SetProcess(SpeedUpTimer / SpeedUpDuration);
+            }
         }
 
 
@@ -259,7 +268,10 @@ public class PowerUpPlayerLogic : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
             WallTimer -= Time.deltaTime;
-            Player.GameManager.GUIManager.PowerUpWall.SetProcess(WallTimer / WallDuration);
+            if (Player.InputByMe)
+            {
+                Player.GameManager.GUIManager.PowerUpWall.SetProcess(WallTimer / WallDuration);
+            }
         }
 
         Player.Goal.Wall = false;
@@ -289,7 +301,10 @@ public class PowerUpPlayerLogic : MonoBehaviour
         {
             yield return new WaitForEndOfFrame();
             ShieldTimer -= Time.deltaTime;
-            Player.GameManager.GUIManager.PowerUpShield.SetProcess(ShieldTimer / ShieldDuration);
+            if (Player.InputByMe)
+            {
+                Player.GameManager.GUIManager.PowerUpShield.SetProcess(ShieldTimer / ShieldDuration);
+            }
         }
 
         StopAudioLoop();
@@ -314,6 +329,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
         SpeedUpTimer = 0;
         WallTimer = 0;
         ShieldTimer = 0;
+        GravBall = null;
         DisposeGun();
     }
 
@@ -444,6 +460,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
 
         StopAudioLoop();
         HasGun = false;
+        ShotAction = null;
         Player.Animator.SetBool("HasGun", HasGun);
         Player.Animator.SetLayerWeight(1, 0);
 

@@ -58,6 +58,16 @@ public class PowerUpSpawner : MonoBehaviour
             NextSpawn = SpawnsIntervalInSeconds * Random.Range(0.5f, 1.5f);
         }
 
+        // A new master client takes over the power-ups that the one before it spawned.
+        foreach (PowerUp powerUp in FindObjectsOfType<PowerUp>())
+        {
+            if (!PowerUps.Contains(powerUp))
+            {
+                powerUp.DisappearsIn = Duration;
+                PowerUps.Add(powerUp);
+            }
+        }
+
         // Restamos los timers de cada powerUp, para destruir instancias viejas.
         for(int i = PowerUps.Count - 1; i >= 0; i--)
         {

@@ -16,9 +16,7 @@ namespace Photon.Pun
     {
         public static bool IsMasterClient { get; set; }
 
-        /// <summary>
-        /// The prefabs InstantiateSceneObject can load, by name; the scene registers them.
-        /// </summary>
+        // The prefabs that InstantiateSceneObject loads by name.
         public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
 
         public static GameObject InstantiateSceneObject(string prefabName, Vector3 position, Quaternion rotation)

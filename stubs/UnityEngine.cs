@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text.Json;
-using System.Text.Json.Serialization.Metadata;
 using N = System.Numerics;
 
 namespace UnityEngine
@@ -93,14 +92,7 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        static readonly JsonSerializerOptions Options = new JsonSerializerOptions
-        {
-            IncludeFields = true,
-            TypeInfoResolver = new DefaultJsonTypeInfoResolver
-            {
-                Modifiers = { info => { foreach (var p in info.Properties.Where(p => p.AttributeProvider is PropertyInfo).ToList()) info.Properties.Remove(p); } }
-            }
-        };
+        static readonly JsonSerializerOptions Options = new JsonSerializerOptions { IncludeFields = true };
 
         public static string ToJson(object obj) => JsonSerializer.Serialize(obj, obj.GetType(), Options);
         public static T FromJson<T>(string json) => JsonSerializer.Deserialize<T>(json, Options);
@@ -145,8 +137,10 @@ namespace UnityEngine
             Engine.Remove(obj);
         }
 
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.Live().SelectMany(o => o.Components).OfType<T>().FirstOrDefault();
+        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
+
+        public static T[] FindObjectsOfType<T>() where T : Object =>
+            Engine.Live().SelectMany(o => o.Components).OfType<T>().ToArray();
 
         internal Object Copy() => (Object)MemberwiseClone();
     }
@@ -350,7 +344,7 @@ namespace UnityEngine
         public static RaycastHit[] SphereCastAll(Ray ray, float radius)
         {
             var hits = new List<RaycastHit>();
-            foreach (SphereCollider collider in Engine.Live().SelectMany(o => o.Components).OfType<SphereCollider>())
+            foreach (SphereCollider collider in Object.FindObjectsOfType<SphereCollider>())
             {
                 Vector3 toCentre = collider.transform.position - ray.origin;
                 float along = N.Vector3.Dot(toCentre, ray.direction);
@@ -365,9 +359,6 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>
-    /// The engine's player loop: the scene's live objects and one Step per frame.
-    /// </summary>
     public static class Engine
     {
         internal static readonly List<GameObject> Objects = new List<GameObject>();

@@ -59,6 +59,11 @@ public class PowerUpTests
         scene.Spawner.SpawnsIntervalInSeconds = 0;
         scene.Run(0.6f);
         Assert.Empty(Field(scene));
+        PhotonNetwork.IsMasterClient = false;
+        PhotonNetwork.InstantiateSceneObject("Wall", Vector3.zero, Quaternion.identity);
+        PhotonNetwork.IsMasterClient = true;
+        scene.Run(0.6f);
+        Assert.Null(Object.FindObjectOfType<PowerUp>());
     }
 
     [Theory]
@@ -114,7 +119,7 @@ public class PowerUpTests
         Scene.Run(1);
         Assert.Equal(16, You.transform.position.z, 0.01);
         Assert.True(You.GetComponentInChildren<TrailRenderer>() != null && bar.gameObject.activeSelf);
-        Assert.Equal(0.8, bar.Bar.fillAmount, 0.02);
+        Assert.Equal(0.78, bar.Bar.fillAmount, 0.01);
         Assert.Equal(20, Opponent.CurrentSpeed);
         Give(You, "FastRun");
         Scene.Run(4.5f);
@@ -194,6 +199,7 @@ public class PowerUpTests
         Input.Axes["Vertical"] = -1;
         Scene.Run(0.6f);
         Assert.False(Scene.Ball.Grabbed || You.PowerUp.HasGun);
+        Scene.Shot();
     }
 
     [Fact]
@@ -289,6 +295,12 @@ public class PowerUpTests
         Engine.Step(Scene.FrameTime);
         Assert.False(You.PowerUp.IsProtected || You.PowerUp.HasGun || You.GetComponentInChildren<TagFrostGun>() != null);
         Assert.Equal(10, You.CurrentSpeed);
+        Scene.Shot();
+        Assert.Null(Object.FindObjectOfType<SnowBall>());
+        Give(You, "GravityGun");
+        Scene.Shot();
+        You.PowerUp.ResetPlayer();
+        Assert.False(Scene.Ball.Grabbed);
     }
 
     [Fact]
