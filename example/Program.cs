@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using UnityEngine;
 
-// The engine's part: typed commands as the player's keys and touches, frames, and what a player sees.
+// The engine's part: commands as the player's input, frames, and what a player sees.
 Scene scene = new Scene(args.Contains("bomb"));
 Console.WriteLine("Commands: move <x> <z> (axes, held until changed), shot, wait <seconds>, quit");
 scene.Run(Scene.FrameTime);

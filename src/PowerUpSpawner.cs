@@ -16,6 +16,7 @@ public class PowerUpSpawner : MonoBehaviour
     protected float NextSpawn;
     public float Duration; // Duracion del powerUp en el area de juego.
     protected int PowerUpCounter;
+    protected bool WasMaster;
 
     private void Awake()
     {             
@@ -35,6 +36,20 @@ public class PowerUpSpawner : MonoBehaviour
     
     void Update()
     {            
+        // A new master client takes over the power-ups that the one before it spawned.
+        if (PhotonNetwork.IsMasterClient && !WasMaster)
+        {
+            foreach (PowerUp powerUp in FindObjectsOfType<PowerUp>())
+            {
+                if (!PowerUps.Contains(powerUp))
+                {
+                    powerUp.DisappearsIn = Duration;
+                    PowerUps.Add(powerUp);
+                }
+            }
+        }
+        WasMaster = PhotonNetwork.IsMasterClient;
+
         if (!PhotonNetwork.IsMasterClient || MenuManager.Demo || GameManager.GameInfo.State == GameInfo.States.ENDED)
         {
             return;
@@ -56,16 +71,6 @@ public class PowerUpSpawner : MonoBehaviour
             PowerUps.Add(newPowerUp);
                         
             NextSpawn = SpawnsIntervalInSeconds * Random.Range(0.5f, 1.5f);
-        }
-
-        // A new master client takes over the power-ups that the one before it spawned.
-        foreach (PowerUp powerUp in FindObjectsOfType<PowerUp>())
-        {
-            if (!PowerUps.Contains(powerUp))
-            {
-                powerUp.DisappearsIn = Duration;
-                PowerUps.Add(powerUp);
-            }
         }
 
         // Restamos los timers de cada powerUp, para destruir instancias viejas.

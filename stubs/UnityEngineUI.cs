@@ -1,5 +1,4 @@
-// Stand-in for Unity's UI (UnityEngine.UI) and event system (UnityEngine.EventSystems): the
-// pointer handlers the host calls on a touch, and the Image whose fill a HUD bar shows.
+// Stand-in for Unity's UI Image and its event system's pointer handlers.
 namespace UnityEngine.EventSystems
 {
     public class PointerEventData { }

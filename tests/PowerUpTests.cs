@@ -22,7 +22,7 @@ public class PowerUpTests
 
     Transform[] Field(Scene scene) => scene.GameManager.transform.Cast<Transform>().ToArray();
 
-    // What the spawner places, put straight onto the player, who picks it up on the next frame.
+    // A power-up placed on the player, who picks it up on the next frame.
     void Give(Player player, string name)
     {
         PhotonNetwork.InstantiateSceneObject(name, player.transform.position, Quaternion.identity);
@@ -60,6 +60,7 @@ public class PowerUpTests
         scene.Run(0.6f);
         Assert.Empty(Field(scene));
         PhotonNetwork.IsMasterClient = false;
+        Engine.Step(Scene.FrameTime);
         PhotonNetwork.InstantiateSceneObject("Wall", Vector3.zero, Quaternion.identity);
         PhotonNetwork.IsMasterClient = true;
         scene.Run(0.6f);
