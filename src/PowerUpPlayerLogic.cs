@@ -15,7 +15,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     // Grav
     protected TagGravGun GravityGun;
     protected TagFrostGun FrostGun;
-    protected TagShieldSphere ShieldSpehere;
+    protected TagShieldSphere ShieldSphere;
 
     // Common
     protected PowerUpSpawner Spawner;
@@ -49,7 +49,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     protected byte FrostShotsLeft;
 
     public bool HasGun { get; protected set; }
-    public bool IsProtected => ShieldSpehere != null && ShieldSpehere.gameObject.activeSelf;
+    public bool IsProtected => ShieldSphere != null && ShieldSphere.gameObject.activeSelf;
     public bool IsFrozen => FreezeTime > 0;
     
     /// <summary>
@@ -68,7 +68,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
         Spawner = FindObjectOfType<PowerUpSpawner>();
         FrostBlock = GetComponentInChildren<TagFrostBlock>(true);
         GravGunCircle = GetComponentInChildren<TagGravGunCircle>(true);
-        ShieldSpehere = GetComponentInChildren<TagShieldSphere>(true);
+        ShieldSphere = GetComponentInChildren<TagShieldSphere>(true);
 
         Player = GetComponent<Player>();
         GravityGun = GetComponentInChildren<TagGravGun>();
@@ -289,7 +289,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     {
         PlayAudio(Sounds.ShieldActive, true);
 
-        ShieldSpehere.gameObject.SetActive(true);
+        ShieldSphere.gameObject.SetActive(true);
 
         ShieldTimer = ShieldDuration;
         if (Player.InputByMe)
@@ -309,7 +309,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
 
         StopAudioLoop();
 
-        ShieldSpehere.gameObject.SetActive(false);
+        ShieldSphere.gameObject.SetActive(false);
         if (Player.InputByMe)
         {
             Player.GameManager.GUIManager.PowerUpShield.gameObject.SetActive(false);
@@ -324,7 +324,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     {
         GravityGun.gameObject.SetActive(false);
         FrostGun.gameObject.SetActive(false);
-        ShieldSpehere.gameObject.SetActive(false);
+        ShieldSphere.gameObject.SetActive(false);
 
         SpeedUpTimer = 0;
         WallTimer = 0;
