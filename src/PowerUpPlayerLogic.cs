@@ -224,7 +224,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
     {
         Player.CurrentSpeed = 20;
 
-        SpeedUpTimer = 5;
+        SpeedUpTimer = SpeedUpDuration;
         RunTrail.gameObject.SetActive(true);
         if (Player.InputByMe)
         {
