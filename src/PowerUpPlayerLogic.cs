@@ -405,7 +405,7 @@ public class PowerUpPlayerLogic : MonoBehaviour
         }
         else
         {
-            ShotAction = new System.Action(ShootPowerGravOut);
+            ShotAction = ShootPowerGravOut;
             GravBall = closestBall;
             closestBall.GrabbedBy = this;
         }
